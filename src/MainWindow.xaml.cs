@@ -12,7 +12,7 @@ using System.Net;
 using System.IO;
 using Microsoft.Win32;
 using System.Windows.Markup;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 
 namespace SSLSpeedy
 { 
