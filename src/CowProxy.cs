@@ -63,6 +63,7 @@ namespace SSLSpeedy
             myProc.StartInfo.FileName = (cowbinpath);
             myProc.StartInfo.Arguments = "-rc " + cowconfpath;
             myProc.Start();
+            myProc.BeginOutputReadLine();
         }
     }
 }

@@ -195,7 +195,7 @@ namespace SSLSpeedy
                 LoginBt.Content = "Login...";
                 //----------------------获取服务器列表---------------
                 bool isOK = true;
-                string requesturl = loginurl + "&user=" + username.Text + "&pass=" + password.Password;
+                string requesturl = loginurl + "&user=" + Uri.EscapeDataString(username.Text) + "&pass=" + Uri.EscapeDataString(password.Password);
                 try
                 {
                     svrtxtstr = File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "serverlist.txt");

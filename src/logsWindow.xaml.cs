@@ -16,6 +16,7 @@ using System.Windows.Threading;
             dt.Tick += new System.EventHandler(dispatcherTimer_Tick);
             dt.Interval = new System.TimeSpan(0, 0, 5);
             dt.Start();
+            Closed += (s, e) => dt.Stop();
         }
 
         //读取日志

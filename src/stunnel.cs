@@ -77,6 +77,7 @@ namespace SSLSpeedy
                 myProc.StartInfo.Arguments = (stunnelconfpath);
             };
             myProc.Start();
+            myProc.BeginOutputReadLine();
         }
     }
 }

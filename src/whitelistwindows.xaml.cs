@@ -10,9 +10,14 @@ namespace SSLSpeedy
     /// </summary>
     public partial class whitelistwindows : Window
     {
+        string filePath = AppDomain.CurrentDomain.BaseDirectory + @"\cow\direct.txt";
+
         public whitelistwindows()
         {
             InitializeComponent();
+            if (File.Exists(filePath))
+                wld.Text = File.ReadAllText(filePath);
+            savewdbt.IsEnabled = false;
         }
 
         private void wld_TextChanged(object sender, TextChangedEventArgs e)
@@ -25,7 +30,6 @@ namespace SSLSpeedy
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            var filePath = AppDomain.CurrentDomain.BaseDirectory + @"\cow\direct.txt";
             File.WriteAllText(filePath,wld.Text);
             // Stays disabled until the next edit, since any text change re-enables it.
             savewdbt.IsEnabled = false;

@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace SSLSpeedy.Tests
@@ -21,6 +23,22 @@ namespace SSLSpeedy.Tests
 
             cow.renewConf(3334, "u", "p", true);
             Assert.Contains("alwaysProxy=true\n", File.ReadAllText(conf));
+        }
+
+        [Fact]
+        public void StartKeepsCowRunningWhileItWritesMuchOutput()
+        {
+            // A stand-in relay at the path CowProxy starts: it writes 1 MB to stdout, then leaves a mark.
+            var bin = AppDomain.CurrentDomain.BaseDirectory + "cow\\sslspeedycow.exe";
+            File.Delete(bin + ".done");
+            File.WriteAllText(bin, "#!/bin/sh\nhead -c 1000000 /dev/zero\ntouch \"$0.done\"\n");
+            File.SetUnixFileMode(bin, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+
+            new CowProxy().start();
+            var watch = Stopwatch.StartNew();
+            while (!File.Exists(bin + ".done") && watch.Elapsed < TimeSpan.FromSeconds(10))
+                Thread.Sleep(100);
+            Assert.True(File.Exists(bin + ".done"));
         }
     }
 }
