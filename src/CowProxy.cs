@@ -60,7 +60,7 @@ namespace SSLSpeedy
             myProc.StartInfo.RedirectStandardOutput = true;
             myProc.StartInfo.UseShellExecute = false;
             myProc.StartInfo.CreateNoWindow = true;
-            myProc.StartInfo.FileName = (cowbinpath);
+            myProc.StartInfo.FileName = cowbinpath;
             myProc.StartInfo.Arguments = "-rc " + cowconfpath;
             myProc.Start();
             myProc.BeginOutputReadLine();

@@ -69,13 +69,11 @@ namespace SSLSpeedy
                 ;
             }
             Process myProc = new Process();
-            {
-                myProc.StartInfo.RedirectStandardOutput = true;
-                myProc.StartInfo.UseShellExecute = false;
-                myProc.StartInfo.CreateNoWindow = true;
-                myProc.StartInfo.FileName = (stunnelbinpath);
-                myProc.StartInfo.Arguments = (stunnelconfpath);
-            };
+            myProc.StartInfo.RedirectStandardOutput = true;
+            myProc.StartInfo.UseShellExecute = false;
+            myProc.StartInfo.CreateNoWindow = true;
+            myProc.StartInfo.FileName = stunnelbinpath;
+            myProc.StartInfo.Arguments = stunnelconfpath;
             myProc.Start();
             myProc.BeginOutputReadLine();
         }
