@@ -302,7 +302,7 @@ namespace SSLSpeedy
 
         public void initServerlist(string[] servers)
         {
-            var proxyPort = 3333;
+            var proxyPort = proxyPortstart;
             serverdomainlist.Clear();
             serverDropList.Items.Clear();
             for (var i = 0; i < servers.Length; i++)
@@ -431,7 +431,7 @@ namespace SSLSpeedy
                     try
                     {
                         // Attempt to download a webpage to verify DNS resolution.
-                        Byte[] testdata = wc.DownloadData("http://google.com/generate_204");
+                        wc.DownloadData("http://google.com/generate_204");
                     }
                     catch (WebException e)
                     {
